@@ -52,8 +52,8 @@ public class ProgramTests
         ImmutableHashSet<int>? choice = Solve(new[] { 1, -2 }, new[] { 2, -1 });
         Assert.NotNull(choice);
         Assert.Single(choice!);
-        // 1 :- 1.  Nothing supports 1 but itself.
-        Assert.Empty(Solve(new[] { 1, 1 })!);
+        // 1.  2 :- 2.  The fact holds; nothing supports 2 but itself.
+        Assert.Equal(new[] { 1 }, Solve(new[] { 1 }, new[] { 2, 2 }));
         // The constraint ":- 1" removes the model that holds 1.
         Assert.Equal(new[] { 2 }, Solve(new[] { 1, -2 }, new[] { 2, -1 }, new[] { 0, 1 }));
         // 1 :- not 1.  No answer set.
