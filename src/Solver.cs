@@ -51,20 +51,23 @@ namespace Solver
                 }
                 foreach(IGrouping<int, ImmutableList<int>> head in byHead) {
                     int truth = head.Key == 0 ? 0 : Truth(values, head.Key);
-                    // A rule whose head is false must have a false body.
-                    foreach(ImmutableList<int> rule in truth == 0 ? head : Enumerable.Empty<ImmutableList<int>>()) {
-                        if(rule.Skip(1).Any(literal => Truth(values, literal) == 0)) {
-                            continue;
+                    if(truth == 0) {
+                        // A rule whose head is false must have a false body.
+                        foreach(ImmutableList<int> rule in head) {
+                            if(rule.Skip(1).Any(literal => Truth(values, literal) == 0)) {
+                                continue;
+                            }
+                            List<int> open = rule.Skip(1).Where(literal => Truth(values, literal) == -1).ToList();
+                            if(open.Count == 0 || open.Count == 1 && !Set(values, -open[0], ref changed)) {
+                                return false;
+                            }
                         }
-                        List<int> open = rule.Skip(1).Where(literal => Truth(values, literal) == -1).ToList();
-                        if(open.Count == 0 || open.Count == 1 && !Set(values, -open[0], ref changed)) {
+                    } else if(truth == 1) {
+                        // A true atom needs a rule whose body holds; where only one can, its body must.
+                        List<ImmutableList<int>> supports = head.Where(rule => rule.Skip(1).All(literal => Truth(values, literal) != 0)).ToList();
+                        if(supports.Count == 1 && !supports[0].Skip(1).All(literal => Set(values, literal, ref changed))) {
                             return false;
                         }
-                    }
-                    // A true atom needs a rule whose body holds; where only one can, its body must.
-                    List<ImmutableList<int>> supports = head.Where(rule => rule.Skip(1).All(literal => Truth(values, literal) != 0)).ToList();
-                    if(truth == 1 && supports.Count == 1 && !supports[0].Skip(1).All(literal => Set(values, literal, ref changed))) {
-                        return false;
                     }
                 }
             }
