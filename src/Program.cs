@@ -57,7 +57,11 @@ class Program
                 }
             }
         }
-        if(typable)
+        if(typable && graph.Count == 0)
+        {
+            Console.WriteLine("There is no solution.");
+        }
+        else if(typable)
         {
             solve(graph);
         }

@@ -36,6 +36,8 @@ public class ProgramTests
     [Fact]
     public void SaysWhenThereIsNoCycle() {
         Assert.Contains("There is no solution.", Run("1 -> 2;\n2 -> 1;\n3 -> 1;\n"));
+        // No arcs, so no vertices: nothing to start a cycle from.
+        Assert.Contains("There is no solution.", Run("digraph {\n}\n"));
     }
 
     private static ImmutableHashSet<int>? Solve(params int[][] rules) {
