@@ -22,13 +22,13 @@ class Program
         Dictionary<int, LinkedList<int>> graph = new Dictionary<int, LinkedList<int>>();
         foreach(Match arc in regex.Matches(text))
         {
-            int gibi = Convert.ToInt32(arc.Groups[1].Value);
+            int kiindulo = Convert.ToInt32(arc.Groups[1].Value);
             int vege = Convert.ToInt32(arc.Groups[2].Value);
-            if(!graph.ContainsKey(gibi))
+            if(!graph.ContainsKey(kiindulo))
             {
-                graph[gibi] = new LinkedList<int>();
+                graph[kiindulo] = new LinkedList<int>();
             }
-            graph[gibi].AddLast(vege);
+            graph[kiindulo].AddLast(vege);
         }
         bool typable = true;
         foreach(KeyValuePair<int, LinkedList<int>> curr in graph)
@@ -77,8 +77,8 @@ class Program
         // with 3 vertices the first arc gets 4 and its visited atom gets 5.
         int i = 1;
 
-        Dictionary<(int gibi, int vege), int> arcs = new Dictionary<(int gibi, int vege), int>();
-        Dictionary<(int gibi, int vege), int> arcs_visited = new Dictionary<(int gibi, int vege), int>();
+        Dictionary<(int kiindulo, int vege), int> arcs = new Dictionary<(int kiindulo, int vege), int>();
+        Dictionary<(int kiindulo, int vege), int> arcs_visited = new Dictionary<(int kiindulo, int vege), int>();
         Dictionary<int, int> vertices = new Dictionary<int, int>();
 
         foreach(int key in graph.Keys) {
